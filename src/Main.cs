@@ -180,7 +180,7 @@ public class Main : Script
                     Function.Call(Hash.TASK_PLAY_ANIM, Opponent, "weapons@pistol_1h@gang", "aim_med_loop", 8.0, -4.0, -1, 49, 0.0, false, false, false);
                     Wait(750);
                     Vector3 headpos = Game.Player.Character.GetBoneCoord(Bone.SKEL_Head);
-                    Function.Call(Hash.SET_PED_SHOOTS_AT_COORD, Game.Player.Character, headpos.X, headpos.Y, headpos.Z, false);
+                    Function.Call(Hash.SET_PED_SHOOTS_AT_COORD, Opponent, headpos.X, headpos.Y, headpos.Z, false);
                     Wait(200);
                     Game.Player.Character.Kill();
                 }
@@ -218,8 +218,7 @@ public class Main : Script
                         Function.Call(Hash.TASK_PLAY_ANIM, Opponent, "mp_suicide", "pistol", 8.0, -4.0, 500, 48, 0.0, false, false, false);
                         Wait(750);
                         EmptyChamber.Play();
-                        // Weapons are not removed on this path, unlike the other empty-chamber
-                        // paths, so the opponent keeps the pistol into the player's turn.
+                        Opponent.Weapons.RemoveAll();
                         whosTurn = 1;
                     }
                 }
