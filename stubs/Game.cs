@@ -37,12 +37,12 @@ namespace GTA
 
         public static void FadeScreenOut(int time)
         {
-            Console.WriteLine("screen fades out in " + time + " ms");
+            Console.WriteLine("screen fades out over " + time + " ms");
         }
 
         public static void FadeScreenIn(int time)
         {
-            Console.WriteLine("screen fades in in " + time + " ms");
+            Console.WriteLine("screen fades in over " + time + " ms");
         }
 
         public static bool IsControlJustPressed(int index, Control control)

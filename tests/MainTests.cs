@@ -44,6 +44,11 @@ public class MainTests
     void StartPlayersTurn(int currentChamber, int chamberWithBullet)
     {
         Host.KeyDown(Keys.J);
+        GivePlayerTheTurn(currentChamber, chamberWithBullet);
+    }
+
+    void GivePlayerTheTurn(int currentChamber, int chamberWithBullet)
+    {
         Set("whosTurn", 1);
         Set("currentChamber", currentChamber);
         Set("chamberWithBullet", chamberWithBullet);
@@ -121,9 +126,7 @@ public class MainTests
         Assert.Equal(2, Get("currentChamber"));
         Assert.Equal(2, Get("whosTurn"));
         Assert.False(Game.Player.Character.IsDead);
-        Set("whosTurn", 1);
-        Set("currentChamber", 6);
-        Set("chamberWithBullet", 1);
+        GivePlayerTheTurn(6, 1);
         Host.KeyDown(Keys.Q);
         Assert.True(Game.Player.Character.IsDead);
     }
@@ -135,9 +138,7 @@ public class MainTests
         Host.KeyDown(Keys.Space);
         Assert.Equal(3, Get("currentChamber"));
         Assert.Equal(2, Get("whosTurn"));
-        Set("whosTurn", 1);
-        Set("currentChamber", 1);
-        Set("chamberWithBullet", 3);
+        GivePlayerTheTurn(1, 3);
         Host.KeyDown(Keys.Space);
         Assert.True(Game.Player.Character.IsDead);
         Assert.False(person.IsDead);
