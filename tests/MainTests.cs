@@ -157,11 +157,16 @@ public class MainTests
     public void OpponentsEmptyTurnHandsTheTurnBackWithoutHisPistol()
     {
         Host.KeyDown(Keys.J);
-        Set("whosTurn", 2);
         Set("chamberWithBullet", 0);
-        Host.Tick();
-        Assert.Equal(1, Get("whosTurn"));
-        Assert.EndsWith(person + "'s weapons removed", output.ToString().Trim());
+        // His move is drawn at random, so his turns go on until one of them has aimed at the player too.
+        for (int turn = 0; turn < 100 && !output.ToString().Contains("aim_med_loop"); turn++)
+        {
+            Set("whosTurn", 2);
+            Host.Tick();
+            Assert.Equal(1, Get("whosTurn"));
+            Assert.EndsWith(person + "'s weapons removed", output.ToString().Trim());
+        }
+        Assert.Contains("aim_med_loop", output.ToString());
     }
 
     [Fact]
