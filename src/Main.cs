@@ -28,8 +28,8 @@ public class Main : Script
         EmptyChamber = new SoundPlayer(RussianRoulette.Resources.emptychamber);
         // Both animation dictionaries are requested up front so TASK_PLAY_ANIM can find them when
         // a turn starts.
-        Function.Call(Hash.REQUEST_ANIM_DICT, new InputArgument[] { "mp_suicide" });
-        Function.Call(Hash.REQUEST_ANIM_DICT, new InputArgument[] { "weapons@pistol_1h@gang" });
+        Function.Call(Hash.REQUEST_ANIM_DICT, "mp_suicide");
+        Function.Call(Hash.REQUEST_ANIM_DICT, "weapons@pistol_1h@gang");
         // A one-millisecond interval keeps the per-frame help text from flickering.
         Interval = 1;
         StartRussianRoulette = IniSettings.GetValue<Keys>("Controls", "StartRussianRoulette", Keys.J);
